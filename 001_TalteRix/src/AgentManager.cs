@@ -68,7 +68,7 @@ public class AgentManager : MonoBehaviour
     private void InitNode()
     {
         Environment = GameObject.Find("Environment");
-        Node[] nodes = Environment.GetComponentsInChildren<Node>();
+        Node[] nodes = Environment.GetComponentsInChildren<Node>(true);
         Debug.Log("nodes:" + nodes.Length);
         //根据挂载的Node创建虚拟node
         foreach (Node node in nodes)
@@ -252,7 +252,7 @@ public class AgentManager : MonoBehaviour
 
             foreach (Node otherNode in node.linkedNodes)
             {
-                if (otherNode != null)
+                if ((object)otherNode != null)
                 {
                     // Links go to the virtual nodes of the neighbours; a null scene link is logged
                     // and skipped, so the lists can be shorter than the overrides array.

@@ -1,0 +1,7 @@
+/// <summary>
+/// The particle effects EffectsManager spawns.
+/// </summary>
+public enum ParticleName
+{
+    Angry,
+}
