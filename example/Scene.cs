@@ -12,6 +12,7 @@ public static partial class Scene
         EngineLoop.Reset();
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
+        AddSdk();
     }
 
     /// <summary>A GameObject with a component of type T, set up while inactive and then activated.</summary>

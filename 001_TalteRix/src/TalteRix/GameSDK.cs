@@ -62,7 +62,7 @@ namespace TalteRix
 
         public static void ReloadAdOnCallback(Action callbackAction)
         {
-
+            getInstance().listenerAdapter.loadAdCallbackAction = callbackAction;
         }
 
         public bool CanShowInterstitial(string brabevoInterstitialKey)
@@ -463,6 +463,11 @@ namespace TalteRix
             {
                 initFinishedAction();
             }
+
+            void onReloadAd()
+            {
+                loadAdCallbackAction();
+            }
             //login
             void onLoginSuccess(bool isEnabled, int balance, AndroidJavaObject redEnvelopeConfig)
             {
@@ -493,6 +498,11 @@ namespace TalteRix
             void onClaimShouldPlayRedEnveloperCollapseAnimation()
             {
                 claimShowAnimationAction();
+            }
+
+            void onClaimMultipleSuccess(bool hasRe, int multiple, bool isFirst, int remaining)
+            {
+                claimMultipleSuccessAction(hasRe, multiple, isFirst, remaining);
             }
             //open
             void onOpenSuccess(int amount, int balance)

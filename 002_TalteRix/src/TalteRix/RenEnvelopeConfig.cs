@@ -61,7 +61,7 @@ namespace TalteRix
         /// <param name="defValue">找不到的话指定返回的值</param>
         public string GetString(string name, string defValue)
         {
-            return reConfig.Call<string>("getstring", name, defValue);
+            return reConfig.Call<string>("getString", name, defValue);
         }
 
         /// <summary>
