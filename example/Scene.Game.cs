@@ -10,12 +10,14 @@ public static partial class Scene
 {
     /// <summary>
     /// The game's managers; a bus with a floating "+100" and a progress ring over it; the popups:
-    /// options and facility info hidden until shown.
+    /// options, facility info and offline earnings hidden until shown (LoadK shows the last when
+    /// there are offline earnings), the time-limited task opened.
     /// </summary>
     public static void Game()
     {
         Text Label(Transform parent, string name) => Child(parent, name).AddComponent<Text>();
         Image Picture(Transform parent, string name) => Child(parent, name).AddComponent<Image>();
+        UIButton Button(Transform parent, string name) => Child(parent, name).AddComponent<UIButton>();
 
         // A popup stays inactive, as in Unity's scene, until it is shown.
         T Popup<T>(Transform parent, Action<T> setup) where T : Component, new()
@@ -37,7 +39,15 @@ public static partial class Scene
             a.AudioRes = Enum.GetValues<AudioName>()
                 .Select(n => new AudioRes { name = n, clip = new AudioClip { name = n.ToString().ToLower() } }).ToArray();
         });
-        Add<EffectsManager>("EffectsManager");
+        Add<GameDataManager>("GameDataManager");
+        Add<AdManager>("AdManager");
+        Add<EffectsManager>("EffectsManager", null, e =>
+        {
+            e.moneyBoom = Child(e.transform, "MoneyBoom");
+            e.moneyBoom.SetActive(false);
+            e.diamondBoom = Child(e.transform, "DiamondBoom");
+            e.diamondBoom.SetActive(false);
+        });
 
         var canvas = new GameObject("Canvas").AddComponent<RectTransform>();
         canvas.sizeDelta = new Vector2(1080, 1920);
@@ -82,5 +92,30 @@ public static partial class Scene
             i.Container = Child(i.transform, "Container").transform;
             i.Info_item_prefab = infoItem;
         });
+
+        var offline = Popup<Popup_Offline>(canvas, o =>
+        {
+            o.offLineMoneyText = Label(o.transform, "Money");
+            o.desText = Label(o.transform, "Des");
+            o.maxOfflineTime = Label(o.transform, "MaxTime");
+            o.limitDesc = Label(o.transform, "Limit");
+            o.AdGetButton = Button(o.transform, "AdButton");
+            o.DiamondButton = Button(o.transform, "DiamondButton");
+        });
+        Add<LoadK>("LoadK", null, l => l.offlinePopup = offline.gameObject);
+
+        Add<Popup_TimeLimited>("Popup_TimeLimited", canvas, t =>
+        {
+            t.gameObject.AddComponent<UIPopup>();
+            t.TimeText = Label(t.transform, "Time");
+            t.TaskText = Label(t.transform, "Task");
+            t.Progressor = Child(t.transform, "Progress").AddComponent<Progressor>();
+            t.AwardGO = Child(t.transform, "Award");
+            Picture(t.AwardGO.transform, "Image1");
+            Picture(t.AwardGO.transform, "Image2");
+            Label(t.AwardGO.transform, "Text");
+            t.GetAwardBtn = Button(t.transform, "GetButton");
+            t.AdAwardBtn = Button(t.transform, "AdButton");
+        }).Init();
     }
 }

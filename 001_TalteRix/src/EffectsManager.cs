@@ -1,5 +1,11 @@
 using UnityEngine;
 
+public enum BoomAwardType
+{
+    Money,
+    Diamond,
+}
+
 /// <summary>
 /// The game's screen effects.
 /// </summary>
@@ -7,9 +13,21 @@ public class EffectsManager : MonoBehaviour
 {
     public static EffectsManager instance;
 
+    //奖励爆开特效,播放前隐藏
+    public GameObject moneyBoom;
+    public GameObject diamondBoom;
+
     void Awake()
     {
         instance = this;
+    }
+
+    public void SpawnBoomAward(BoomAwardType type)
+    {
+        GameObject boom = type == BoomAwardType.Money ? moneyBoom : diamondBoom;
+        // Reactivating restarts a burst that is still playing.
+        boom.SetActive(false);
+        boom.SetActive(true);
     }
 
     /// <summary>

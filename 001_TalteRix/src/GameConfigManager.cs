@@ -41,12 +41,23 @@ public class GameConfigManager
     {
         return _facilities[id];
     }
+
+    /// <summary>
+    /// Task ids keep rising; the config's tasks repeat in order, so task n uses entry (n-1) % count.
+    /// </summary>
+    public TimeLimitedTaskData GetTimeLimitedTaskById(int id)
+    {
+        return data.timeLimitedTasks[(id - 1) % data.timeLimitedTasks.Length];
+    }
 }
 
 [Serializable]
 public class GameConfigData
 {
     public FacilityData[] facilities;
+    public TimeLimitedTaskData[] timeLimitedTasks;
+    //新游戏的传奇里程碑
+    public LegendDomain[] legends;
 }
 
 [Serializable]
@@ -66,4 +77,17 @@ public class FacilityChild
     public int id;
     public int minLv;
     public float add;
+}
+
+/// <summary>
+/// awardType 0 pays money, 1 diamonds; time is the task's length in seconds.
+/// </summary>
+[Serializable]
+public class TimeLimitedTaskData
+{
+    public string des;
+    public int targetBase;
+    public int awardType;
+    public long awardBase;
+    public float time;
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Doozy UI kit's popups and toggles (Doozy.Engine.UI): only the members
+// Stand-in for the Doozy UI kit's popups, toggles and buttons (Doozy.Engine.UI): only the members
 // the project's files call. A popup shows while its GameObject is active; Hide deactivates it.
 using UnityEngine;
 
@@ -19,5 +19,16 @@ namespace Doozy.Engine.UI
 
         public void ToggleOn() => IsOn = true;
         public void ToggleOff() => IsOn = false;
+    }
+
+    public class UIButton : MonoBehaviour
+    {
+        /// <summary>Whether a tap reaches the button's onClick.</summary>
+        public bool Interactable { get; private set; } = true;
+
+        public RectTransform RectTransform => transform as RectTransform;
+
+        public void EnableButton() => Interactable = true;
+        public void DisableButton() => Interactable = false;
     }
 }
