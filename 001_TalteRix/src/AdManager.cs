@@ -56,6 +56,28 @@ public class AdManager : MonoBehaviour
         LoadRewardAd();
     }
 
+    /// <summary>
+    /// Shows an interstitial for the key from the platform plf (as Platform numbers it) and reports
+    /// its impression to the partner SDK.
+    /// </summary>
+    public void ShowInter(string key, int plf)
+    {
+        Debug.Log("[ad] " + (Platform)plf + " interstitial shown for " + key);
+        GameSDK.getInstance().OnInterstitialAdImpression(key, Config.CODEID);
+    }
+
+    /// <summary>
+    /// One more Double_Earn_Interval of double earnings, counted; the domain is changed in place
+    /// because the views keep hold of it.
+    /// </summary>
+    public void AddDoubleEarn()
+    {
+        DoubleEarnDomain doubleEarn = GameDataManager.instance.Domain.doubleEarn;
+        doubleEarn.time += Config.Double_Earn_Interval;
+        doubleEarn.count++;
+        GameDataManager.instance.SaveData();
+    }
+
     public int GetGDTShowCount()
     {
         return PlayerPrefs.GetInt("gdtShowCount", 0);
