@@ -12,6 +12,8 @@ public static partial class Scene
         EngineLoop.Reset();
         var camera = new GameObject("Main Camera").AddComponent<Camera>();
         camera.transform.position = new Vector3(0, 0, -10);
+        AddSdk();
+        Game();
         BuildNetwork();
     }
 

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+public enum BoomAwardType
+{
+    Money,
+    Diamond,
+}
+
+/// <summary>
+/// The game's screen effects.
+/// </summary>
+public class EffectsManager : MonoBehaviour
+{
+    public static EffectsManager instance;
+
+    //奖励爆开特效,播放前隐藏
+    public GameObject moneyBoom;
+    public GameObject diamondBoom;
+
+    void Awake()
+    {
+        instance = this;
+    }
+
+    public void SpawnBoomAward(BoomAwardType type)
+    {
+        GameObject boom = type == BoomAwardType.Money ? moneyBoom : diamondBoom;
+        // Reactivating restarts a burst that is still playing.
+        boom.SetActive(false);
+        boom.SetActive(true);
+    }
+
+    /// <summary>
+    /// Whether a world point lies in Camera.main's view, widened by the margins (fractions of the
+    /// view).
+    /// </summary>
+    public bool IsInView(Vector3 position, float marginX, float marginY)
+    {
+        Vector3 viewport = Camera.main.WorldToViewportPoint(position);
+        return viewport.x >= -marginX && viewport.x <= 1 + marginX &&
+               viewport.y >= -marginY && viewport.y <= 1 + marginY;
+    }
+}

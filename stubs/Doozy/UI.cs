@@ -1,0 +1,34 @@
+// Stand-in for the Doozy UI kit's popups, toggles and buttons (Doozy.Engine.UI): only the members
+// the project's files call. A popup shows while its GameObject is active; Hide deactivates it.
+using UnityEngine;
+
+namespace Doozy.Engine.UI
+{
+    public class UIPopup : MonoBehaviour
+    {
+        public void Hide()
+        {
+            Debug.Log("[popup] " + name + " hidden");
+            gameObject.SetActive(false);
+        }
+    }
+
+    public class UIToggle : MonoBehaviour
+    {
+        public bool IsOn { get; private set; }
+
+        public void ToggleOn() => IsOn = true;
+        public void ToggleOff() => IsOn = false;
+    }
+
+    public class UIButton : MonoBehaviour
+    {
+        /// <summary>Whether a tap reaches the button's onClick.</summary>
+        public bool Interactable { get; private set; } = true;
+
+        public RectTransform RectTransform => transform as RectTransform;
+
+        public void EnableButton() => Interactable = true;
+        public void DisableButton() => Interactable = false;
+    }
+}
