@@ -5,6 +5,7 @@ using PassengerTransportTycoon.Objects;
 using PassengerTransportTycoon.VirtualNodes;
 using PassengerTransportTycoon.VirtualNodeSelectors;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 public class NetworkTests : SceneTest
@@ -80,5 +81,80 @@ public class NetworkTests : SceneTest
         Assert.Null(AgentManager.Instance.GetTransportById(transport.id));
         Assert.False(transport.gameObject.activeSelf);
         Assert.NotNull(AgentManager.Instance.GetNodeById(0));
+    }
+
+    static float[] JudgeWeights => Node("Judge").linkedNodeWeightOverrides;
+
+    static void Reach(string node) =>
+        Node(node).AgentReached(AgentManager.Instance.CreatePassager(new GameObject("Walker")).agent);
+
+    [Fact]
+    public void PathManagerSendsTwiceAsManyPassengersToTheBranchWithTwiceTheSeats()
+    {
+        Start();
+        int a = 0, b = 0;
+        Node("BranchA").agentReached += agent => a++;
+        Node("BranchB").agentReached += agent => b++;
+        Run("wait 30");
+        Assert.InRange(a, 2 * b - 3, 2 * b + 3);
+    }
+
+    [Fact]
+    public void TheJudgeFavoursTheLeastSaturatedBranchScaledByTheFacilityChild()
+    {
+        Start();
+        Reach("Judge");
+        Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
+        Reach("BranchA");
+        Reach("Judge");
+        Assert.Equal(new float[] { 1, 10000 }, JudgeWeights);
+        Reach("BranchB");
+        Reach("BranchA");
+        Reach("Judge");
+        Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
+
+        Run("PathManager.resetAgentCout 2");
+        GameDataManager.instance.Domain.facilities[0].level = 100;
+        Reach("BranchA");
+        Reach("BranchA");
+        Reach("BranchA");
+        Reach("BranchB");
+        Reach("Judge");
+        Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
+    }
+
+    [Fact]
+    public void CountsClearForTheirFacilitiesAndEveryMinute()
+    {
+        Start();
+        EngineLoop.Objects.Select(o => o.GetComponent<InitialSpawnPoint>()).First(s => s).enabled = false;
+        Run("wait 10");
+        Reach("BranchA");
+        Reach("BranchA");
+        Reach("BranchA");
+        Run("PathManager.resetAgentCout 3");
+        Reach("Judge");
+        Assert.Equal(new float[] { 1, 10000 }, JudgeWeights);
+        Run("PathManager.resetAgentCout 1");
+        Reach("Judge");
+        Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
+
+        Reach("BranchA");
+        Reach("BranchA");
+        Reach("BranchA");
+        Run("wait 51");
+        Reach("Judge");
+        Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
+    }
+
+    [Fact]
+    public void PassengersAtTheAngryNodeShowItsAngryExpression()
+    {
+        Start();
+        var first = AgentManager.Instance.GetPassagerById(7);
+        Run("wait 8");
+        var expression = Assert.Single(first.gameObject.GetComponentsInChildren<Image>(true));
+        Assert.Equal("angry_queue", expression.sprite.name);
+        Assert.Equal(first.gameObject.transform.position.y + 1, expression.transform.position.y);
     }
 }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 public enum BoomAwardType
 {
@@ -16,6 +17,8 @@ public class EffectsManager : MonoBehaviour
     //奖励爆开特效,播放前隐藏
     public GameObject moneyBoom;
     public GameObject diamondBoom;
+    //表情特效,按ParticleName排列,隐藏的原件
+    public GameObject[] particleExpressions;
 
     void Awake()
     {
@@ -28,6 +31,17 @@ public class EffectsManager : MonoBehaviour
         // Reactivating restarts a burst that is still playing.
         boom.SetActive(false);
         boom.SetActive(true);
+    }
+
+    /// <summary>
+    /// A copy of the particle's effect over target, moving with it, showing the picture
+    /// Sprites/Expressions/picName.
+    /// </summary>
+    public void SpawnParticleExpressionEffect(Transform target, ParticleName particleName, string picName)
+    {
+        GameObject effect = Instantiate(particleExpressions[(int)particleName], target);
+        effect.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Expressions/" + picName);
+        effect.SetActive(true);
     }
 
     /// <summary>

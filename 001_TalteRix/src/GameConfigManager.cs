@@ -65,6 +65,8 @@ public class FacilityData
 {
     public int id;
     public string name;
+    //每秒能接待的乘客数
+    public float seatPerS;
     public FacilityChild[] children;
 }
 

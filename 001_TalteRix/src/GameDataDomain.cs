@@ -12,6 +12,7 @@ public class GameDataDomain
     public TimeLimitedDomain timeLimited = new TimeLimitedDomain();
     public DoubleEarnDomain doubleEarn = new DoubleEarnDomain();
     public NewTaskDomain newTask = new NewTaskDomain();
+    public FacilityDomain[] facilities = new FacilityDomain[0];
     public int guideStepId;
     //最后保存时间(unix秒)
     public long lastSaveTime;
@@ -75,4 +76,11 @@ public class DoubleEarnDomain
 public class NewTaskDomain
 {
     public int id;
+}
+
+[Serializable]
+public class FacilityDomain
+{
+    public int id;
+    public int level;
 }

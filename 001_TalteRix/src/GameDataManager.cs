@@ -40,6 +40,12 @@ public class GameDataManager : MonoBehaviour
         {
             domain.legends[i] = new LegendDomain { type = legends[i].type, totalCount = legends[i].totalCount, earn = legends[i].earn };
         }
+        FacilityData[] facilities = GameConfigManager.instance.data.facilities;
+        domain.facilities = new FacilityDomain[facilities.Length];
+        for (int i = 0; i < facilities.Length; i++)
+        {
+            domain.facilities[i] = new FacilityDomain { id = facilities[i].id, level = 1 };
+        }
         StartTimeLimitedTask(domain.timeLimited, 1);
         return domain;
     }
@@ -129,6 +135,20 @@ public class GameDataManager : MonoBehaviour
             if (legend.isGet && legend.type != 1) total += legend.earn;
         }
         return total;
+    }
+
+    /// <summary>
+    /// The facility's child for its level: the last one whose minLv the level has reached.
+    /// </summary>
+    public FacilityChild GetFacilityCurrentChildIdById(int id)
+    {
+        int level = Array.Find(Domain.facilities, f => f.id == id).level;
+        FacilityChild current = null;
+        foreach (var child in GameConfigManager.instance.GetFacilityById(id).children)
+        {
+            if (child.minLv <= level) current = child;
+        }
+        return current;
     }
 
     /// <summary>

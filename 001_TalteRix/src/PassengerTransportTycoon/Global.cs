@@ -18,6 +18,14 @@ namespace PassengerTransportTycoon
         }
 
         /// <summary>
+        /// The passengers a second the facility seats, from the facility config.
+        /// </summary>
+        public static float FacilitySeatPerS(int id)
+        {
+            return GameConfigManager.instance.GetFacilityById(id).seatPerS;
+        }
+
+        /// <summary>
         /// Short form with at most two decimals, cut rather than rounded: 1500 gives 1.5K and
         /// 1234567 gives 1.23M; past T the units run aa, ab, ...
         /// </summary>
