@@ -11,7 +11,8 @@ using UnityEngine.Networking;
 public class NetworkUtil : MonoBehaviour
 {
     //网络地址
-    private static string NetWorkURL = "https://report.example";
+    // TALTERIX_REPORT_URL, when set, points it at another server (e.g. the stand-in on 127.0.0.1).
+    private static string NetWorkURL = System.Environment.GetEnvironmentVariable("TALTERIX_REPORT_URL") ?? "https://report.example";
 
     //消耗类型
     public static int TYPE_GET = 1; //获取
@@ -71,11 +72,11 @@ public class NetworkUtil : MonoBehaviour
             // the stored stamp.
             if (PlayerPrefs.GetInt("activeDate_Time", 0) != System.DateTime.Today.DayOfYear)
             {
-                // activeDate_Time is written only on first launch, so every later day that differs
-                // from it adds one. Example: stamp 40, launches on days 41, 41, 42 give a count of
-                // 1+3=4.
+                // The stamp moves to the day just counted. Example: stamp 40, launches on days 41,
+                // 41, 42 give a count of 1+2=3.
                 activeDate++;
                 PlayerPrefs.SetInt("activeDate", activeDate);
+                PlayerPrefs.SetInt("activeDate_Time", System.DateTime.Today.DayOfYear);
             }
         }
     }
@@ -360,10 +361,9 @@ public class NetworkUtil : MonoBehaviour
 
     IEnumerator getAdConfig()
     {
-        // This address is fixed and does not use NetWorkURL, so it must be changed on its own if
-        // the host moves.
+        // This address builds on NetWorkURL, as the reports' addresses do.
         string url =
-            "https://report.example/analyze/online/param?pkg=tycoon&chn=ANDROID&ver=all";
+            NetWorkURL + "/analyze/online/param?pkg=tycoon&chn=ANDROID&ver=all";
 
         using (UnityWebRequest www = UnityWebRequest.Get(url))
         {
