@@ -14,6 +14,7 @@ public static partial class Scene
         camera.transform.position = new Vector3(0, 0, -10);
         AddSdk();
         Game();
+        Vip();
     }
 
     /// <summary>A GameObject with a component of type T, set up while inactive and then activated.</summary>

@@ -16,6 +16,8 @@ public class EffectsManager : MonoBehaviour
     //奖励爆开特效,播放前隐藏
     public GameObject moneyBoom;
     public GameObject diamondBoom;
+    //UI上的星星特效
+    public GameObject uiStar;
 
     void Awake()
     {
@@ -28,6 +30,16 @@ public class EffectsManager : MonoBehaviour
         // Reactivating restarts a burst that is still playing.
         boom.SetActive(false);
         boom.SetActive(true);
+    }
+
+    /// <summary>
+    /// Shows the stars over a UI element (a button tapped), or hides them.
+    /// </summary>
+    public void ShowUIStarEffect(RectTransform target, bool isShow)
+    {
+        uiStar.transform.position = target.position;
+        uiStar.SetActive(false);
+        uiStar.SetActive(isShow);
     }
 
     /// <summary>
