@@ -165,8 +165,8 @@ public class AdView : MonoBehaviour, RewardAdCallBack
             Debug.Log("save _isFirst:" + _isFirst);
             // The free path grants the double-earn reward directly, without showing an ad, and
             // then returns to the main menu.
-            resetProgressor();
             AdManager.instance.AddDoubleEarn();
+            resetProgressor();
             UIView.GetViews("Transport", "MainMenu")[0]
                 .GetComponent<MainMenuView>().resetProgressor();
             GraphController.Get("TransportGraphController").GoToNodeByName("MainMenu");

@@ -24,7 +24,6 @@ namespace DG.Tweening
 
         private static void Update()
         {
-            // Game time going back means the scene was reset; its sequences went with it.
             playing.RemoveAll(s => s.Play(Time.time));
         }
     }
@@ -60,6 +59,7 @@ namespace DG.Tweening
         /// <summary>Fires the callbacks now due; true once the sequence is over.</summary>
         internal bool Play(float time)
         {
+            // Game time going back means the scene was reset; its sequences went with it.
             if (time < startTime) return true;
             float elapsed = time - startTime - delay;
             while (next < callbacks.Count && callbacks[next].at <= elapsed + 1e-4f) callbacks[next++].callback();
