@@ -16,6 +16,7 @@ public static partial class Scene
         Game();
         AddReport();
         BuildNetwork();
+        Vip();
     }
 
     /// <summary>A GameObject with a component of type T, set up while inactive and then activated.</summary>

@@ -19,6 +19,8 @@ public class EffectsManager : MonoBehaviour
     public GameObject diamondBoom;
     //表情特效,按ParticleName排列,隐藏的原件
     public GameObject[] particleExpressions;
+    //UI上的星星特效
+    public GameObject uiStar;
 
     void Awake()
     {
@@ -42,6 +44,16 @@ public class EffectsManager : MonoBehaviour
         GameObject effect = Instantiate(particleExpressions[(int)particleName], target);
         effect.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Expressions/" + picName);
         effect.SetActive(true);
+    }
+
+    /// <summary>
+    /// Shows the stars over a UI element (a button tapped), or hides them.
+    /// </summary>
+    public void ShowUIStarEffect(RectTransform target, bool isShow)
+    {
+        uiStar.transform.position = target.position;
+        uiStar.SetActive(false);
+        uiStar.SetActive(isShow);
     }
 
     /// <summary>
