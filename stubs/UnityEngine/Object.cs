@@ -104,7 +104,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)components.FirstOrDefault(c => c is T && c);
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && c);
 
         public T GetComponentInChildren<T>(bool includeInactive = false) =>
             GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -378,13 +377,6 @@ namespace UnityEngine
     public abstract class YieldInstruction
     {
         internal virtual bool KeepWaiting => false;
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        private readonly float until;
-        public WaitForSeconds(float seconds) => until = Time.time + seconds;
-        internal override bool KeepWaiting => Time.time < until;
     }
 
     public class AsyncOperation : YieldInstruction

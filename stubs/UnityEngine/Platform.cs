@@ -13,7 +13,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.WriteLine(message);
-        public static void LogError(object message) => Console.WriteLine("ERROR: " + message);
     }
 
     public static class Application
@@ -138,7 +137,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public bool mute;
-        public AudioClip clip;
 
         /// <summary>What was played, in order; a muted source plays nothing.</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
