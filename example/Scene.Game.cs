@@ -15,10 +15,6 @@ public static partial class Scene
     /// </summary>
     public static void Game()
     {
-        Text Label(Transform parent, string name) => Child(parent, name).AddComponent<Text>();
-        Image Picture(Transform parent, string name) => Child(parent, name).AddComponent<Image>();
-        UIButton Button(Transform parent, string name) => Child(parent, name).AddComponent<UIButton>();
-
         // A popup stays inactive, as in Unity's scene, until it is shown.
         T Popup<T>(Transform parent, Action<T> setup) where T : Component, new()
         {

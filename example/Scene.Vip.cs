@@ -14,13 +14,6 @@ public static partial class Scene
     /// </summary>
     public static void Vip()
     {
-        Text Label(Transform parent, string name) => Child(parent, name).AddComponent<Text>();
-        UIButton Button(Transform parent, string name)
-        {
-            var button = Child(parent, name);
-            button.AddComponent<RectTransform>();
-            return button.AddComponent<UIButton>();
-        }
         Sprite Art(string name) => Resources.Load<Sprite>("Sprites/Vip/" + name);
 
         var canvas = GameObject.Find("Canvas").transform;

@@ -1,5 +1,7 @@
 using System;
+using Doozy.Engine.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// The scene, built in code as Unity loads it: each object inactive first, its inspector fields
@@ -37,5 +39,17 @@ public static partial class Scene
         var go = new GameObject(name);
         go.transform.parent = parent;
         return go;
+    }
+
+    public static Text Label(Transform parent, string name) => Child(parent, name).AddComponent<Text>();
+
+    public static Image Picture(Transform parent, string name) => Child(parent, name).AddComponent<Image>();
+
+    /// <summary>A button, with the RectTransform every UI element has.</summary>
+    public static UIButton Button(Transform parent, string name)
+    {
+        var button = Child(parent, name);
+        button.AddComponent<RectTransform>();
+        return button.AddComponent<UIButton>();
     }
 }
