@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -105,6 +106,27 @@ public class EconomyTests : SceneTest
         EngineLoop.Run(0.6f, Program.FrameTime);
         Assert.False(popup.gameObject.activeSelf);
         Assert.Equal(4, task.id);
+    }
+
+    [Fact]
+    public void PassengersLeavingAtTheExitFillTheTaskWhileItsTimeIsLeft()
+    {
+        Start();
+        var popup = Find<Popup_TimeLimited>();
+        var task = Data.timeLimited;
+        Run("wait 30");
+        Assert.InRange(task.value, 1, 49);
+        Assert.Equal(task.value, Regex.Matches(Log, "left at Exit").Count);
+        Assert.False(popup.GetAwardBtn.Interactable);
+        Run("wait 40");
+        Assert.True(task.value >= 50);
+        Assert.True(popup.GetAwardBtn.Interactable);
+
+        task.timeLeft = 0;
+        int value = task.value, left = Regex.Matches(Log, "left at Exit").Count;
+        Run("wait 5");
+        Assert.True(Regex.Matches(Log, "left at Exit").Count > left);
+        Assert.Equal(value, task.value);
     }
 
     [Fact]

@@ -58,6 +58,12 @@ namespace PassengerTransportTycoon.VirtualNodes
             }
             if (virtualNodeSelectorBase == null || !virtualNodeSelectorBase.enabled)
             {
+                // A passenger carried to the exit counts toward the running time-limited task.
+                TimeLimitedDomain task = GameDataManager.instance.Domain.timeLimited;
+                if (agent.entity is PassagerEntity && task.timeLeft > 0)
+                {
+                    task.value++;
+                }
                 Leave(agent);
                 return;
             }
