@@ -74,6 +74,10 @@ public static partial class Scene
             o.musicToggle = Child(o.transform, "MusicToggle").AddComponent<UIToggle>();
             o.musicOnImg = Picture(o.musicToggle.transform, "On");
             o.musicOffImg = Picture(o.musicToggle.transform, "Off");
+            o.soundToggle.OnToggleOn = () => o.ToggleOnCallBack(0);
+            o.soundToggle.OnToggleOff = () => o.ToggleOffCallBack(0);
+            o.musicToggle.OnToggleOn = () => o.ToggleOnCallBack(1);
+            o.musicToggle.OnToggleOff = () => o.ToggleOffCallBack(1);
         });
 
         var prefabs = new GameObject("Prefabs");

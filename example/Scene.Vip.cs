@@ -81,7 +81,7 @@ public static partial class Scene
             ad.progressor = Child(go.transform, "Progress").AddComponent<Progressor>();
             ad.WatchBtn = Button(go.transform, "WatchButton");
             ad.FreeBtn = Button(go.transform, "FreeButton");
-            ad.watchAdNodes = Enumerable.Range(1, 3).Select(i => Child(go.transform, "Node" + i)).ToArray();
+            ad.watchAdNodes = Enumerable.Range(1, 3).Select(i => Picture(go.transform, "Node" + i).gameObject).ToArray();
             ad.limitDesc = Label(go.transform, "Limit");
         });
         Add<GraphController>("TransportGraphController", null, g =>

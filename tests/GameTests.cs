@@ -43,6 +43,8 @@ public class GameTests : SceneTest
         ShowOptions();
         Assert.True(option.soundToggle.IsOn);
         Assert.False(option.musicToggle.IsOn);
+        Assert.True(option.musicOffImg.gameObject.activeSelf);
+        Assert.False(option.musicOnImg.gameObject.activeSelf);
 
         Run("Popup_Option.ToggleOffCallBack 0");
         Assert.Equal(0, PlayerPrefs.GetInt("soundConfig", 1));

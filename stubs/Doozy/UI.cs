@@ -17,8 +17,11 @@ namespace Doozy.Engine.UI
     {
         public bool IsOn { get; private set; }
 
-        public void ToggleOn() => IsOn = true;
-        public void ToggleOff() => IsOn = false;
+        /// <summary>What the toggle runs when it is switched on and off (wired in the scene).</summary>
+        public System.Action OnToggleOn, OnToggleOff;
+
+        public void ToggleOn() { IsOn = true; OnToggleOn?.Invoke(); }
+        public void ToggleOff() { IsOn = false; OnToggleOff?.Invoke(); }
     }
 
     public class UIButton : MonoBehaviour
