@@ -47,7 +47,7 @@ public class EconomyTests : SceneTest
     }
 
     [Fact]
-    public void DiamondsPayDoubleOnlyAboveTwentyAndAreReportedAsAConsumption()
+    public void DiamondsPayTripleOnlyAboveTwentyAndAreReportedAsAConsumption()
     {
         Away(3, d => d.currency.diamond = 20);
         var popup = Find<Popup_Offline>();
@@ -61,7 +61,7 @@ public class EconomyTests : SceneTest
         EngineLoop.RunFrame(Program.FrameTime);
         Assert.True(popup.DiamondButton.Interactable);
         Run("Popup_Offline.costDiamond");
-        Assert.Equal(72000, Data.currency.Money);
+        Assert.Equal(108000, Data.currency.Money);
         Assert.Equal(1, Data.currency.diamond);
         Assert.False(popup.gameObject.activeSelf);
         Assert.Contains("report/count/cost", Log);

@@ -63,6 +63,19 @@ public class NetworkTests : SceneTest
     }
 
     [Fact]
+    public void AShownNodeWhoseSpawnPointLosesItsNodeIsCopiedOnce()
+    {
+        Start();
+        var spawn = new GameObject("ShortcutSpawn");
+        spawn.transform.parent = EngineLoop.Objects.First(o => o.name == "Shortcut").transform;
+        spawn.AddComponent<Node>();
+        spawn.AddComponent<InitialSpawnPoint>().enabled = false;
+        EngineLoop.Objects.First(o => o.name == "Facility").SetActive(true);
+        Run("AgentManager.UpdateNode", "wait 0.1", "AgentManager.UpdateNode", "wait 0.1");
+        Assert.Equal(new[] { "Exit" }, Node("Shortcut").linkedNodes.Select(n => n.name));
+    }
+
+    [Fact]
     public void TransportsFollowTheirAgentAndIdsStayUniqueAcrossKinds()
     {
         Start();

@@ -361,9 +361,11 @@ public class AgentManager : MonoBehaviour
                 }
                 Debug.Log("isRemoveNode:" + isRemoveNode);
                 //如果转换成功
-                if (!isRemoveNode && node.gameObject.activeInHierarchy)
+                if (node.gameObject.activeInHierarchy)
                 {
-                    Destroy(node.gameObject);
+                    // A node whose spawn point or counter lost its Node is kept, as in InitNode,
+                    // but it is copied now and leaves the pending list all the same.
+                    if (!isRemoveNode) Destroy(node.gameObject);
                     _hideNodes.RemoveAt(i);
                     i--;
                 }

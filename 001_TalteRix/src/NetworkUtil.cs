@@ -52,9 +52,8 @@ public class NetworkUtil : MonoBehaviour
         // Config.Channel and Config.UID are set here, before any report coroutine can run, because
         // every payload built below reads them.
         Config.Channel = AdManager.getChannel();
-        // The stored uid wins when one exists. The default argument is evaluated first either way,
-        // so getAppInfoUid runs and rewrites the key with the device id on every launch.
-        Config.UID = PlayerPrefs.GetString("appInfo_uid", getAppInfoUid());
+        // The stored uid wins when one exists; only without one does getAppInfoUid store the device id.
+        Config.UID = PlayerPrefs.HasKey("appInfo_uid") ? PlayerPrefs.GetString("appInfo_uid") : getAppInfoUid();
         //记录活跃天数
         activeDate = PlayerPrefs.GetInt("activeDate", 0);
         Debug.Log("当前是一年中的第" + System.DateTime.Today.DayOfYear + "天");

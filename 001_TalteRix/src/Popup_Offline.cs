@@ -91,8 +91,8 @@ public class Popup_Offline : MonoBehaviour, RewardAdCallBack
             GameDataManager.instance.AddDiamond(-_diamondCost);
             NetworkUtil.Instance.PostData(NetworkUtil.TYPE_CONSUMPTION, NetworkUtil.OPT_1);
 
-            // The diamond path pays double, while the ad path pays triple.
-            getEarnMoney(2);
+            // The diamond path pays triple, as the ad path does.
+            getEarnMoney(3);
         }
     }
 

@@ -379,9 +379,11 @@ namespace TalteRix
             {
                 foreach (var pair in dic)
                 {
-                    var t = pair.Value.GetType();
+                    var t = pair.Value?.GetType();
 
-                    str += "\"" + pair.Key + "\":\"" + pair.Value + "\",";
+                    // Quotes and backslashes are escaped so the string stays valid JSON; a null
+                    // value is sent as "".
+                    str += "\"" + Escape(pair.Key) + "\":\"" + Escape(pair.Value) + "\",";
                 }
 
                 // Drops the comma after the last pair. This runs only when at least one pair was
@@ -390,6 +392,11 @@ namespace TalteRix
             }
             str += "}";
             return str;
+        }
+
+        private static string Escape(string s)
+        {
+            return s?.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         private GameSDK()
