@@ -9,14 +9,14 @@ public class AudioManager : MonoBehaviour
     public GameObject AudioParent;
     public static AudioManager Instance;
 
-    Dictionary<AudioName, AudioClip> m_aduioDic;
+    Dictionary<AudioName, AudioClip> m_audioDic;
     private void Start()
     {
         Instance = this;
-        m_aduioDic = new Dictionary<AudioName, AudioClip>();
+        m_audioDic = new Dictionary<AudioName, AudioClip>();
         foreach (var item in this.AudioRes)
         {
-            m_aduioDic.Add(item.name, item.clip);
+            m_audioDic.Add(item.name, item.clip);
         }
     }
     public void PlayAudio(AudioName name)
@@ -28,6 +28,6 @@ public class AudioManager : MonoBehaviour
         }
         // A name missing from AudioRes throws; a name repeated in AudioRes already throws in
         // Start.
-        audioSource.PlayOneShot(m_aduioDic[name]);
+        audioSource.PlayOneShot(m_audioDic[name]);
     }
 }

@@ -29,8 +29,8 @@ public class ExpressionManager : MonoBehaviour
 
     public void onAgentReached(VirtualNode.VirtualAgentBase agent)
     {
-        var nodeName =AngryManager.instance.GetPicNameByNodeName(agent.currentNode.name);
+        var picName = AngryManager.instance.GetPicNameByNodeName(agent.currentNode.name);
 
-        EffectsManager.instance.SpawnParticleExpressionEffect(agent.entity.gameObject.transform, ParticleName.Angry, nodeName);
+        EffectsManager.instance.SpawnParticleExpressionEffect(agent.entity.gameObject.transform, ParticleName.Angry, picName);
     }
 }

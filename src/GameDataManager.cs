@@ -140,7 +140,7 @@ public class GameDataManager : MonoBehaviour
     /// <summary>
     /// The facility's child for its level: the last one whose minLv the level has reached.
     /// </summary>
-    public FacilityChild GetFacilityCurrentChildIdById(int id)
+    public FacilityChild GetFacilityCurrentChildById(int id)
     {
         int level = Array.Find(Domain.facilities, f => f.id == id).level;
         FacilityChild current = null;

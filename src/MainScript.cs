@@ -167,7 +167,7 @@ public class MainScript : MonoBehaviour
     }
 
     public void WxLogin() {
-         gamesdkInstance.LoginWX(new Action<string,int,string>((nickName,age,imgPath)=>{
+         gamesdkInstance.LoginWX(new Action<string,int,string>((nickName,sex,headUrl)=>{
              Debug.Log("unity: wxlogin success");
          }),new Action<string>((failStr)=>{
              Debug.Log("unity: wxlogin fail");

@@ -23,7 +23,7 @@ public class NetworkUtil : MonoBehaviour
     public static int OPT_2 = 2;
 
 
-    //golbal
+    //global
     private static NetworkUtil m_instance;
 
     public static NetworkUtil Instance
@@ -463,11 +463,11 @@ public class NetworkUtil : MonoBehaviour
         /// <summary>
         /// The field name must match the JSON key "param" for JsonUtility to fill it.
         /// </summary>
-        public papam param;
+        public Param param;
     }
 
     [System.Serializable]
-    public struct papam
+    public struct Param
     {
         public string banner;
 

@@ -52,7 +52,7 @@ public class PathManager : MonoBehaviour
 
 
     //重置到达人数
-    public void resetAgentCout(int id)
+    public void resetAgentCount(int id)
     {
         // A group is found if any of its conditions lists facility id. That group's counts are
         // then cleared, across every condition in it.
@@ -142,20 +142,20 @@ public class PathManager : MonoBehaviour
         // Each facility adds its seats-per-second to the running total. For ids 1 and 6, the whole
         // total so far is scaled by child id / 3 + 1 using integer division. Example: child id 4
         // scales it by 2.
-        float t_fenmu = 0;
+        float t_seatPerS = 0;
         foreach (var item in judgeCondition.Conditions[y].facilityIds)
         {
-            t_fenmu += Global.FacilitySeatPerS(item);
+            t_seatPerS += Global.FacilitySeatPerS(item);
             if(item == 1  || item == 6)
             {
                 //获取当前子节点信息
-                FacilityChild t_child = GameDataManager.instance.GetFacilityCurrentChildIdById(item);
-                t_fenmu *= t_child.id / 3 + 1;
+                FacilityChild t_child = GameDataManager.instance.GetFacilityCurrentChildById(item);
+                t_seatPerS *= t_child.id / 3 + 1;
             }
         }
         //执行AddNode后能分开的最大饱和人数
         judgeCondition.Conditions[y].saturation =
-            (float) (judgeCondition.Conditions[y].agentCount / (t_fenmu));
+            (float) (judgeCondition.Conditions[y].agentCount / (t_seatPerS));
         
     }
 

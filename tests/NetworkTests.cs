@@ -126,7 +126,7 @@ public class NetworkTests : SceneTest
         Reach("Judge");
         Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
 
-        Run("PathManager.resetAgentCout 2");
+        Run("PathManager.resetAgentCount 2");
         GameDataManager.instance.Domain.facilities[0].level = 100;
         Reach("BranchA");
         Reach("BranchA");
@@ -145,10 +145,10 @@ public class NetworkTests : SceneTest
         Reach("BranchA");
         Reach("BranchA");
         Reach("BranchA");
-        Run("PathManager.resetAgentCout 3");
+        Run("PathManager.resetAgentCount 3");
         Reach("Judge");
         Assert.Equal(new float[] { 1, 10000 }, JudgeWeights);
-        Run("PathManager.resetAgentCout 1");
+        Run("PathManager.resetAgentCount 1");
         Reach("Judge");
         Assert.Equal(new float[] { 10000, 1 }, JudgeWeights);
 

@@ -258,13 +258,13 @@ namespace TalteRix
          * @param level 当前关卡, 传关卡数值
          * @param isFirstInStage 是否是第一次通关
          */
-        public void Claim(int level, bool isFirstInStage, string desc, Action<bool, bool> successAction, Action<string> failAction, Action<bool> showUIAction, Action showAnimactionAction)
+        public void Claim(int level, bool isFirstInStage, string desc, Action<bool, bool> successAction, Action<string> failAction, Action<bool> showUIAction, Action showAnimationAction)
         {
             // Level claims set all four claim callbacks. The Java claim overload is picked by
             // argument types: (int, bool, string) here and (int, int, string) for task claims.
             listenerAdapter.claimSuccessAction = successAction;
             listenerAdapter.claimFailAction = failAction;
-            listenerAdapter.claimShowAnimationAction = showAnimactionAction;
+            listenerAdapter.claimShowAnimationAction = showAnimationAction;
             listenerAdapter.claimShowUIAction = showUIAction;
             javaObject.Call("claim", level, isFirstInStage, desc);
         }
