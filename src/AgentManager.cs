@@ -77,8 +77,7 @@ public class AgentManager : MonoBehaviour
             // VirtualNodeID in the second pass, whatever their order.
             NodeEntity entity = CreateNode(node.transform.position, node.transform.parent.gameObject);
             node.VirtualNodeID = entity.id;
-            VirtualNode.VirtualNodeSelectorBase virtualNodeSelector = copyNodeSelectorToVirtualNodeSelector(node, entity);
-            entity.node.virtualNodeSelectorBase = virtualNodeSelector;
+            entity.node.virtualNodeSelectorBase = copyNodeSelectorToVirtualNodeSelector(node, entity);
             entity.node.name = node.name;
         }
 
@@ -398,10 +397,7 @@ public class AgentManager : MonoBehaviour
         }
         else if (nodeSelector.GetType() == typeof(MinimunTargetedAgentsNodeSelector))
         {
-            VirtualMinimunTargetedAgentsNodeSelector virtualMinimunTargetedAgentsNodeSelector
-                = new VirtualMinimunTargetedAgentsNodeSelector(entity, node.enabled);
-            MinimunTargetedAgentsNodeSelector minimunTargetedAgentsNodeSelector = (MinimunTargetedAgentsNodeSelector)nodeSelector;
-            virtualNodeSelector = virtualMinimunTargetedAgentsNodeSelector;
+            virtualNodeSelector = new VirtualMinimunTargetedAgentsNodeSelector(entity, node.enabled);
 
         }
         else if (nodeSelector.GetType() == typeof(RandomNodeSelector))

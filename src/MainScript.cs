@@ -95,15 +95,11 @@ public class MainScript : MonoBehaviour
     }
     // 激励视频播放回调接入
     public void OnRewardadShown() {
-         string unitId = "test_unity";
-         string placeId = "";
-         gamesdkInstance.OnRewardedAdImpression(unitId, placeId);
+         gamesdkInstance.OnRewardedAdImpression("test_unity", "");
     }
     //插屏广告播放
      public void OnInterstitialShown() {
-         string unitId = "test_unity";
-         string placeId = "";
-         gamesdkInstance.OnInterstitialAdImpression(unitId, placeId);
+         gamesdkInstance.OnInterstitialAdImpression("test_unity", "");
     }
     // 自定义事件回调接入
     public void OnEvent() {

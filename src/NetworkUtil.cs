@@ -411,8 +411,7 @@ public class NetworkUtil : MonoBehaviour
                         if (!string.IsNullOrEmpty(Config.TIPS))
                         {
                             string[] split = Config.TIPS.Split(',');
-                            float index = UnityEngine.Random.Range(0, split.Length);
-                            Config.TIP = split[(int) index];
+                            Config.TIP = split[UnityEngine.Random.Range(0, split.Length)];
                         }
 
                         Debug.Log("小强看到你了：" + Config.RATE + "total_count = " + Config.TOTAL_GDT_SHOW_COUNT);

@@ -155,7 +155,7 @@ public class PathManager : MonoBehaviour
         }
         //执行AddNode后能分开的最大饱和人数
         judgeCondition.Conditions[y].saturation =
-            (float) (judgeCondition.Conditions[y].agentCount / (t_seatPerS));
+            judgeCondition.Conditions[y].agentCount / t_seatPerS;
         
     }
 

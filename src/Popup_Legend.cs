@@ -63,7 +63,7 @@ public class Popup_Legend : MonoBehaviour, RewardAdCallBack
         for (int i=0;i<itemList.Count;i++)
         {
             LegendDomain data = GameDataManager.instance.Domain.legends[i];
-            float progress = (float)data.watchVideoCount/(float)data.totalCount;
+            float progress = (float)data.watchVideoCount/data.totalCount;
             // A finished entry sends UnlockVip and saves again on every refresh, so anything
             // listening must handle the event more than once.
             if (progress>=1)

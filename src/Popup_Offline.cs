@@ -23,7 +23,7 @@ public class Popup_Offline : MonoBehaviour, RewardAdCallBack
 
     public Text limitDesc;
 
-    private int _diamondCost = 20;
+    private int _diamondCost = PassengerTransportTycoon.Config.Ad_Cost_Diamond;
 
     private BigInteger _willAwardNum = 0;
 
@@ -39,8 +39,8 @@ public class Popup_Offline : MonoBehaviour, RewardAdCallBack
 
         // Extra offline hours are converted to seconds and added to the base cap to show the total
         // limit.
-        float max = GameDataManager.instance.GetTotalOfflineTime() * 60*60;
-        maxOfflineTime.text = TextManager.instance.getString("text_100034") + PassengerTransportTycoon.Global.TimeFormat((long)max+ PassengerTransportTycoon.Config.Offline_Award_MaxTime);
+        int max = GameDataManager.instance.GetTotalOfflineTime() * 60*60;
+        maxOfflineTime.text = TextManager.instance.getString("text_100034") + PassengerTransportTycoon.Global.TimeFormat(max+ PassengerTransportTycoon.Config.Offline_Award_MaxTime);
 
     }
 

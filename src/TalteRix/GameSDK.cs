@@ -150,8 +150,7 @@ namespace TalteRix
         /// see DicToString.
         /// </summary>
         public void OnEvent(string eventId, IDictionary<string, string> parameter) {
-            string dictSting = DicToString(parameter);
-            javaObject.Call("onEvent", eventId, dictSting);
+            javaObject.Call("onEvent", eventId, DicToString(parameter));
         }
 
         public void OnFirstBonusSceneShown() {
@@ -369,7 +368,7 @@ namespace TalteRix
         * @param dic
         * @return
         */
-        private string DicToString(global::System.Collections.Generic.IDictionary<string, string> dic)
+        private string DicToString(IDictionary<string, string> dic)
         {
             // Builds the string by hand. Two pairs give {"level":"3","mode":"hard"}, and a null or
             // empty dictionary gives "{}".
@@ -379,8 +378,6 @@ namespace TalteRix
             {
                 foreach (var pair in dic)
                 {
-                    var t = pair.Value?.GetType();
-
                     // Quotes and backslashes are escaped so the string stays valid JSON; a null
                     // value is sent as "".
                     str += "\"" + Escape(pair.Key) + "\":\"" + Escape(pair.Value) + "\",";
@@ -551,7 +548,7 @@ namespace TalteRix
                 ArrayList array = new ArrayList();
                 for (int j = 0; j < size; j++)
                 {
-                    global::RedEnvelopeWithdrawalRecord m_item = new global::RedEnvelopeWithdrawalRecord(records.Call<AndroidJavaObject>("get", j));
+                    RedEnvelopeWithdrawalRecord m_item = new RedEnvelopeWithdrawalRecord(records.Call<AndroidJavaObject>("get", j));
                     array.Add(m_item);
                 }
                 withDrawRecordSuccessAction(array);
