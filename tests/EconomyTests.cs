@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static GameTests;
 
-/// <summary>Issue 5: economy, ads and the offline-earnings and time-limited popups.</summary>
+/// <summary>Economy, ads and the offline-earnings and time-limited popups.</summary>
 public class EconomyTests : SceneTest
 {
     static GameDataDomain Data => GameDataManager.instance.Domain;

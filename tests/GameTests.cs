@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Issue 4: sound, options, facility info, floating text and progress ring.</summary>
+/// <summary>Sound, options, facility info, floating text and progress ring.</summary>
 public class GameTests : SceneTest
 {
     internal static T Find<T>() where T : Component =>

@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static GameTests;
 
-/// <summary>Issue 6: legend milestones, boost offer and double earnings.</summary>
+/// <summary>Legend milestones, boost offer and double earnings.</summary>
 public class VipTests : SceneTest
 {
     private readonly ReportServer server;
